@@ -1,0 +1,6 @@
+/// <summary>
+/// Pool of bullets.
+/// </summary>
+public class BulletPool : ObjectPool<BulletController> 
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Pool of enemies.
+/// </summary>
+public class EnemyPool : ObjectPool<EnemyHealth> 
+{
+}
