@@ -297,9 +297,8 @@ public class LevelGenerationManager : MonoBehaviour
 
     public void UseSelectedSeed()
     {
-        SeedGenerator.RandomizeSeedWithoutFinal();
-        // Parses the stored builtSeed, so the values used come from that string rather than from
-        // the slider.
+        // Builds the seed around the base seed chosen with the slider and buttons, and parses it.
+        builtSeed = SeedGenerator.RandomizeSeedWithoutFinal();
         SeedGenerator.GetValuesFromBuiltSeed(builtSeed, out finalSeed, out minPartToBoss, out maxPartsOnLevel, out roomsOnLevel);
         preRunMenu.SetActive(false);
         GenerateLevel();

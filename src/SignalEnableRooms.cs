@@ -1,0 +1,6 @@
+/// <summary>
+/// Asks the rooms to enable themselves.
+/// </summary>
+public struct SignalEnableRooms
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fired once the last block of the level stands.
+/// </summary>
+public struct SignalGenerationEnded
+{
+}

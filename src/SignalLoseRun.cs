@@ -1,0 +1,6 @@
+/// <summary>
+/// Fired when the player has no health left.
+/// </summary>
+public struct SignalLoseRun
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Fired when the boss room is cleared.
+/// </summary>
+public struct SignalWinRun
+{
+}
