@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -93,6 +94,15 @@ public class Session
         SoundManager sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
         AudioSource music = sound ? sound.GetComponent<AudioSource>() : null;
         if (music && music.isPlaying) screen.AppendFormat(CultureInfo.InvariantCulture, " | music {0}{1} volume {2:0.00}", music.clip, music.loop ? " (loop)" : "", music.volume);
+        if (sound)
+        {
+            AudioMixer mixer = Field<AudioMixer>(sound, "audioMixer");
+            foreach (string parameter in new[] { "MusicVolume", "SFXVolume", "VoicesVolume" })
+                if (mixer.GetFloat(parameter, out float value)) screen.AppendFormat(CultureInfo.InvariantCulture, " | {0} {1}", parameter, value);
+            AudioSource[] sources = sound.GetComponents<AudioSource>();
+            if (sources[1].played.Count > 0) screen.Append(" | last effect " + sources[1].played.Last());
+            if (sources[2].played.Count > 0) screen.Append(" | last voice " + sources[2].played.Last());
+        }
         if (Cursor.current) screen.Append(" | cursor " + Cursor.current);
         if (Time.timeScale == 0) screen.Append(" | time frozen");
         foreach (GameObject panel in Scenes.panels.Where(p => p && p.activeInHierarchy))
