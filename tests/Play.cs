@@ -10,26 +10,46 @@ public static class Play
 {
     public static readonly string[] Doors = { "Up", "Right", "Down", "Left" };
 
-    /// <summary>A fresh save folder and a booted game showing the main menu.</summary>
-    public static Session Boot(string firstScene = "PersistentScene", bool keepSaves = false)
+    public static readonly string Saves = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests");
+
+    /// <summary>The start, with a fresh save folder unless told to keep it.</summary>
+    public static Session Start(string firstScene = "PersistentScene", bool keepSaves = false)
     {
-        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests");
-        if (!keepSaves && Directory.Exists(folder)) Directory.Delete(folder, true);
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
-        Session session = new Session(firstScene);
+        if (!keepSaves && Directory.Exists(Saves)) Directory.Delete(Saves, true);
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Saves);
+        return new Session(firstScene);
+    }
+
+    /// <summary>A started game showing the main menu.</summary>
+    public static Session Boot(string firstScene = "PersistentScene")
+    {
+        Session session = Start(firstScene);
         session.Do("wait 2");
         return session;
+    }
+
+    /// <summary>The game scene with its pre-run menu.</summary>
+    public static Session Game()
+    {
+        Session session = Boot();
+        session.Do("click Play");
+        session.Do("wait 3");
+        return session;
+    }
+
+    /// <summary>Runs frames until the level stands and the player appears.</summary>
+    public static void Generate(Session session)
+    {
+        for (int i = 0; i < 60 && !Session.Player(); i++) session.Do("wait 0.5");
     }
 
     /// <summary>A level generated from the given base seed, the run started in its first room.</summary>
     public static Session Level(int seed)
     {
-        Session session = Boot();
-        session.Do("click Play");
-        session.Do("wait 3");
+        Session session = Game();
         session.Do("slide seed " + seed);
         session.Do("click selected seed");
-        for (int i = 0; i < 60 && !Session.Player(); i++) session.Do("wait 0.5");
+        Generate(session);
         return session;
     }
 

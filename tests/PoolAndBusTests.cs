@@ -13,9 +13,7 @@ public class PoolAndBusTests
     [Fact]
     public void GamePoolsHandOutCopiesAndTakeThemBack()
     {
-        Session session = Play.Boot();
-        session.Do("click Play");
-        session.Do("wait 3");
+        Play.Game();
         BulletPool bullets = Play.Find<BulletPool>();
         Assert.Equal(10, bullets.transform.childCount);
         Assert.All(bullets.transform.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
