@@ -57,12 +57,12 @@ public static class Play
     public static T[] FindAll<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
     /// <summary>Goes through a door and clears the room behind it: its enemies are shot and its piece taken.</summary>
-    public static string Enter(Session session, string door)
+    public static string Enter(Session session, string door, bool takePiece = true)
     {
         session.Do("touch door " + door);
         string screen = session.Do("wait 1.2");
         for (int i = 0; i < 20 && Find<EnemyHealth>(); i++) screen = session.Do("hit");
-        if (screen.Contains("a piece lies here")) screen = session.Do("touch piece");
+        if (takePiece && screen.Contains("a piece lies here")) screen = session.Do("touch piece");
         return screen;
     }
 
@@ -94,10 +94,10 @@ public static class Play
     }
 
     /// <summary>Walks to the target room, clearing the rooms on the way.</summary>
-    public static string GoTo(Session session, RoomController target)
+    public static string GoTo(Session session, RoomController target, bool takePieces = true)
     {
         string screen = "";
-        foreach (RoomController room in Path(target)) screen = Enter(session, DoorTo(room));
+        foreach (RoomController room in Path(target)) screen = Enter(session, DoorTo(room), takePieces);
         return screen;
     }
 }
