@@ -114,24 +114,32 @@ public class Session
                 if (child.GetComponent<Text>() is Text text) screen.Append(" \"" + text.text + "\"");
                 else if (child.GetComponent<Slider>() is Slider slider) screen.AppendFormat(CultureInfo.InvariantCulture, " <{0}: {1}>", child.name, slider.value);
                 else if (Scenes.buttons.Any(b => b.button == child.gameObject)) screen.Append(" [" + child.name + "]");
+                foreach (Transform spinner in child.Cast<Transform>().Where(t => t.GetComponent<TransformRotateAround>()))
+                    screen.Append(" spinner at " + (spinner.position - child.position));
             }
         }
         PlayerController player = Player();
         RoomController room = Room();
         if (!player || !room) return screen.ToString();
         LevelGenerationManager level = UnityEngine.Object.FindObjectOfType<LevelGenerationManager>();
-        screen.AppendFormat("\nlevel: seed {0}, {1} rooms", level.builtSeed, level.blocksToSpawn.preservedValue);
+        screen.AppendFormat("\nlevel: seed {0}, {1} rooms; camera at {2}", level.builtSeed, level.blocksToSpawn.preservedValue,
+            (Vector2)UnityEngine.Object.FindObjectOfType<CameraController>().transform.position);
         screen.AppendFormat("\nroom {0} ({1}); doors:", room.name, room.blockType);
         BlockController block = room.GetComponent<BlockController>();
         for (int i = 0; i < 4; i++)
         {
             DoorController door = block.doors[i];
             string state = !door.gameObject.activeSelf ? "none" : door.tpDoor ? "to " + door.tpDoor.parentRoomController.name : "unlinked";
+            if (door.tpDoor && Field<SpriteRenderer>(door, "doorRenderer").sprite == Field<Sprite>(door, "bossDoor")) state += " (boss door)";
             if (Field<bool>(door, "isLocked")) state += " locked";
             screen.Append(" " + doorNames[i] + " " + state + ";");
         }
         foreach (EnemyHealth enemy in UnityEngine.Object.FindObjectsOfType<EnemyHealth>())
             screen.AppendFormat("\nenemy {0} health {1}/{2}", enemy.name, enemy.currentHealth, enemy.totalHealth);
+        foreach (PawController paw in UnityEngine.Object.FindObjectsOfType<PawController>())
+            screen.AppendFormat("\nboss paw {0} at {1}", paw.name, (Vector2)(paw.transform.position - room.transform.position));
+        int bullets = UnityEngine.Object.FindObjectsOfType<BulletController>().Length;
+        if (bullets > 0) screen.Append("\nenemy bullets flying: " + bullets);
         if (FreePiece()) screen.Append("\na piece lies here");
         screen.AppendFormat("\nplayer health {0}, pieces {1}", player.health, player.GetPiecesAmount());
         return screen.ToString();

@@ -190,9 +190,9 @@ namespace UnityEngine
             if (obj is null || obj.destroyed) return;
             if (obj is GameObject go)
             {
+                go.transform.parentTransform?.children.Remove(go.transform);
                 foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
                 foreach (Component c in go.components.ToList()) DestroyNow(c);
-                go.transform.parentTransform?.children.Remove(go.transform);
             }
             if (obj is MonoBehaviour b)
             {
@@ -200,8 +200,8 @@ namespace UnityEngine
                 if (b.awoken) Call(b, "OnDestroy");
                 StopCoroutines(b);
             }
-            obj.destroyed = true;
             if (obj is Component component) components.Remove(component);
+            obj.destroyed = true;
         }
 
         // ---- Instantiate ----
