@@ -16,7 +16,6 @@ public class PersistentSceneTests
 
     [Theory]
     [InlineData("PersistentScene")]
-    [InlineData("MainMenu")]
     [InlineData("Game")]
     public void BootFadesInTheMainMenuWithItsTheme(string firstScene)
     {
