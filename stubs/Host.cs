@@ -96,8 +96,9 @@ namespace UnityEngine
                 body.Move(Time.deltaTime);
 
             Input.Clear();
-            foreach (Object obj in destroyQueue.ToList()) DestroyNow(obj);
+            List<Object> destroyed = destroyQueue.ToList();
             destroyQueue.Clear();
+            foreach (Object obj in destroyed) DestroyNow(obj);
             foreach (Action operation in sceneOperations.ToList())
             {
                 sceneOperations.Remove(operation);
