@@ -75,10 +75,8 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        internal static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
-
-        public static void IgnoreCollision(Collider2D a, Collider2D b) { ignored.Add((a, b)); ignored.Add((b, a)); }
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => ignored.Contains((a, b));
+        /// <summary>Contacts are delivered by the host, not detected, so there is nothing to leave out.</summary>
+        public static void IgnoreCollision(Collider2D a, Collider2D b) { }
 
         /// <summary>Colliders on the mask's layers whose objects stand in the box.</summary>
         public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, LayerMask layerMask)

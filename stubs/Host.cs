@@ -51,7 +51,7 @@ namespace UnityEngine
         /// <summary>Destroys everything and forgets the registered scenes, time and input.</summary>
         public static void Reset()
         {
-            foreach (Transform root in AllComponents().OfType<Transform>().Where(t => t.parent is null).ToList())
+            foreach (Transform root in AllComponents().OfType<Transform>().Where(t => t.parent is null))
                 DestroyNow(root.gameObject);
             components.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             registered.Clear(); sceneOperations.Clear(); loaded.Clear();
@@ -59,7 +59,6 @@ namespace UnityEngine
             scaledTime = unscaledTime = 0; frameCount = 0; Time.timeScale = 1;
             quitRequested = false;
             Input.Clear();
-            Physics2D.ignored.Clear();
         }
 
         public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
@@ -92,7 +91,7 @@ namespace UnityEngine
                 if (call.owner) Call(call.owner, call.method);
             }
 
-            foreach (Rigidbody2D body in AllComponents().OfType<Rigidbody2D>().Where(r => r.gameObject.activeInHierarchy).ToList())
+            foreach (Rigidbody2D body in AllComponents().OfType<Rigidbody2D>().Where(r => r.gameObject.activeInHierarchy))
                 body.Move(Time.deltaTime);
 
             Input.Clear();
@@ -106,7 +105,8 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<Component> AllComponents() => components.Where(c => !c.destroyed).ToList();
+        /// <summary>A copy of the live components: destroyed ones leave the list as they go.</summary>
+        internal static List<Component> AllComponents() => components.ToList();
         private static List<MonoBehaviour> Running() => components.OfType<MonoBehaviour>().Where(b => b.running).ToList();
 
         // ---- messages ----
@@ -302,7 +302,6 @@ namespace UnityEngine
         internal static SceneRecord SceneForNewObjects() => buildingScene ?? activeScene;
 
         internal static int BuildIndex(string name) => registered.FindIndex(s => s.name == name);
-        internal static string SceneName(int buildIndex) => registered[buildIndex].name;
 
         internal static void QueueSceneOperation(Action operation) => sceneOperations.Add(operation);
 

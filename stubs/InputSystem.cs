@@ -6,16 +6,11 @@ using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
-
     public class InputAction
     {
         private static readonly List<InputAction> enabledActions = new List<InputAction>();
 
-        public struct CallbackContext
-        {
-            public InputAction action { get; internal set; }
-        }
+        public struct CallbackContext { }
 
         public string name { get; }
         public string binding { get; }
@@ -24,7 +19,7 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public event Action<CallbackContext> performed;
 
-        public InputAction(string name = null, InputActionType type = InputActionType.Button, string binding = null, string interactions = null)
+        public InputAction(string name = null, string binding = null, string interactions = null)
         {
             this.name = name;
             this.binding = binding;
@@ -39,7 +34,7 @@ namespace UnityEngine.InputSystem
             foreach (InputAction action in enabledActions.Where(a => a.binding == control).ToList())
             {
                 bool onRelease = action.interactions.Contains("behavior=1"), onBoth = action.interactions.Contains("behavior=2");
-                if (onBoth || onRelease != pressed) action.performed?.Invoke(new CallbackContext { action = action });
+                if (onBoth || onRelease != pressed) action.performed?.Invoke(new CallbackContext());
             }
         }
     }

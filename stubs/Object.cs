@@ -109,7 +109,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         internal bool awoken, running, started;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -158,7 +157,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
