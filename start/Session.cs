@@ -16,7 +16,8 @@ using UnityEngine.UI;
 /// </summary>
 public class Session
 {
-    private static readonly string[] doorNames = { "Up", "Right", "Down", "Left" };
+    /// <summary>The doors of a block, in their order.</summary>
+    public static readonly string[] DoorNames = { "Up", "Right", "Down", "Left" };
     private Collider2D playerBullet;
 
     /// <summary>Registers the scenes, loads the first one and runs the frame that loads it.</summary>
@@ -132,7 +133,7 @@ public class Session
             string state = !door.gameObject.activeSelf ? "none" : door.tpDoor ? "to " + door.tpDoor.parentRoomController.name : "unlinked";
             if (door.tpDoor && Field<SpriteRenderer>(door, "doorRenderer").sprite == Field<Sprite>(door, "bossDoor")) state += " (boss door)";
             if (Field<bool>(door, "isLocked")) state += " locked";
-            screen.Append(" " + doorNames[i] + " " + state + ";");
+            screen.Append(" " + DoorNames[i] + " " + state + ";");
         }
         foreach (EnemyHealth enemy in UnityEngine.Object.FindObjectsOfType<EnemyHealth>())
             screen.AppendFormat("\nenemy {0} health {1}/{2}", enemy.name, enemy.currentHealth, enemy.totalHealth);
@@ -157,7 +158,7 @@ public class Session
 
     private static DoorController Door(string direction)
     {
-        int index = Array.IndexOf(doorNames, direction);
+        int index = Array.IndexOf(DoorNames, direction);
         RoomController room = Room();
         return room && index >= 0 ? room.GetComponent<BlockController>().doors[index] : null;
     }
@@ -170,7 +171,8 @@ public class Session
             .FirstOrDefault(p => p.Owner == null && p.roomFrom == room);
     }
 
-    private Collider2D PlayerBullet()
+    /// <summary>The collider of the player's bullets, as enemies are hit by it.</summary>
+    public Collider2D PlayerBullet()
     {
         if (!playerBullet)
         {

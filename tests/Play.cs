@@ -8,8 +8,6 @@ using Xunit;
 /// <summary>Starts the game as the start does and plays it with the start's actions.</summary>
 public static class Play
 {
-    public static readonly string[] Doors = { "Up", "Right", "Down", "Left" };
-
     public static readonly string Saves = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests");
 
     /// <summary>The start, with a fresh save folder unless told to keep it.</summary>
@@ -70,7 +68,7 @@ public static class Play
     public static string DoorTo(RoomController target)
     {
         DoorController[] doors = Session.Room().GetComponent<BlockController>().doors;
-        return Doors[Array.FindIndex(doors, d => d.gameObject.activeSelf && d.tpDoor && d.tpDoor.parentRoomController == target)];
+        return Session.DoorNames[Array.FindIndex(doors, d => d.gameObject.activeSelf && d.tpDoor && d.tpDoor.parentRoomController == target)];
     }
 
     /// <summary>The rooms from the player's room to the target, along linked doors.</summary>

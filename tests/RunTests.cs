@@ -12,9 +12,6 @@ public class RunTests
     private static RoomController BossRoom => Play.FindAll<RoomController>().Single(r => r.blockType == BlockType.FinishRoom);
     private static Transform Player => Session.Player().transform;
 
-    private static Collider2D PlayerBullet()
-        => new GameObject("PlayerBullet") { tag = KeywordsDictionary.TG_PLAYERBULLET }.AddComponent<Collider2D>();
-
     /// <summary>Walks next to the boss room, leaving the pieces, and returns the door into it.</summary>
     private static string ToBossDoor(Session session)
     {
@@ -83,7 +80,7 @@ public class RunTests
         EnemyHealth[] enemies = Play.FindAll<EnemyHealth>();
         Assert.Equal(2, enemies.Length);
         Assert.All(enemies, e => Assert.InRange((e.transform.position - room.transform.position).magnitude, 0, 8));
-        Collider2D bullet = PlayerBullet();
+        Collider2D bullet = session.PlayerBullet();
         for (int i = 0; i < 4; i++) enemies[0].SendMessage("OnCollisionEnter2D", new Collision2D(bullet));
         Assert.True(Locked(doors[0]));
         for (int i = 0; i < 4; i++) enemies[1].SendMessage("OnCollisionEnter2D", new Collision2D(bullet));
@@ -128,7 +125,7 @@ public class RunTests
         DataManager data = Play.Find<DataManager>();
         int heard = 0, score = data.points;
         slime.OnDeath += () => heard++;
-        Collider2D bullet = PlayerBullet();
+        Collider2D bullet = session.PlayerBullet();
         for (int i = 0; i < 3; i++) slime.SendMessage("OnCollisionEnter2D", new Collision2D(bullet));
         Assert.Equal(1, heard);
         Assert.Equal(score + 10, data.points);
