@@ -63,9 +63,10 @@ public class SceneController : MonoBehaviour
 
         faderCanvasGroup.alpha = finalApha;
 
-        isFading = false;
+        // A black screen stays fading and blocking until the next scene fades in.
+        isFading = finalApha > 0;
 
-        faderCanvasGroup.blocksRaycasts = false;
+        faderCanvasGroup.blocksRaycasts = finalApha > 0;
     }
 
     private IEnumerator LoadSceneAndSetActive(string sceneName)
@@ -107,26 +108,24 @@ public class SceneController : MonoBehaviour
 
     /// <summary>
     /// Stores the target scene in the player data so Start can reopen it; if a fade is running the
-    /// switch is skipped, but time stays frozen and the name is still stored.
+    /// switch is skipped and time left as it is, but the name is still stored.
     /// </summary>
     public void FadeAndLoadScene(string sceneName)
     {
-        Time.timeScale = 0;
-
         dataManager.playerData.currentScene = sceneName;
 
         if (!isFading)
         {
+            Time.timeScale = 0;
             StartCoroutine(FadeAndSwitchScenes(sceneName));
         }
     }
 
     public void FadeAndLoadSceneNoSaveName(string sceneName)
     {
-        Time.timeScale = 0;
-
         if (!isFading)
         {
+            Time.timeScale = 0;
             StartCoroutine(FadeAndSwitchScenes(sceneName));
         }
     }

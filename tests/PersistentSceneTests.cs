@@ -22,9 +22,11 @@ public class PersistentSceneTests
         Session session = Play.Start(firstScene);
         session.Do("wait 0.5");
         Assert.InRange(Session.Field<CanvasGroup>(Play.Find<SceneController>(), "faderCanvasGroup").alpha, 0.3f, 0.7f);
+        session.Do("click Play");
         string screen = session.Do("wait 1.5");
         Assert.StartsWith("scene: MainMenu | fader 0.00 | music menuTheme (loop)", screen);
         Assert.Equal(new[] { "PersistentScene", "MainMenu" }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+        Assert.Equal(1, Time.timeScale);
         Assert.True(File.Exists(Path.Combine(Play.Saves, "default.dat")));
         Assert.NotNull(Session.Field<SceneController>(Play.Find<MainMenuManager>(), "sceneController"));
     }
@@ -36,9 +38,13 @@ public class PersistentSceneTests
         session.Do("click Exit");
         Assert.True(Host.quitRequested);
         Assert.Contains("last effect click", session.Do("click Play"));
+        int loads = 0;
+        StaticSignalBus<SignalFeedManagerUsers>.Subscribe(_ => loads++);
         Assert.Contains("scene: MainMenu | fader 1.00 | music menuTheme (loop) volume 0.00", session.Do("wait 1"));
+        session.Do("click Play");
         string screen = session.Do("wait 2.1");
         Assert.StartsWith("scene: Game | fader 0.00", screen);
+        Assert.Equal(1, loads);
         Assert.Contains("[PreRunMenu]", screen);
         Assert.Null(Play.Find<MainMenuManager>());
         Assert.Equal("Game", Data.playerData.currentScene);
