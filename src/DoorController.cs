@@ -422,12 +422,10 @@ public class DoorController : MonoBehaviour
 
         // Aparece la habitacion a la que entro y desaparece la de la que salio
         tpDoor.parentRoomController.FadeRoom(true);
-        // The camera bounds come from this door's room, the one being left, not from the room
-        // being entered.
         parentRoomController.FadeRoom(false);
 
         // Hace un swap hacia la camara de la sala que siguce
-        StaticSignalBus<SignalSwapCameraToCurrentRoom>.Fire(new SignalSwapCameraToCurrentRoom(finalPos, parentRoomController.modelRenderers[0].bounds.extents));
+        StaticSignalBus<SignalSwapCameraToCurrentRoom>.Fire(new SignalSwapCameraToCurrentRoom(finalPos, tpDoor.parentRoomController.modelRenderers[0].bounds.extents));
 
         // Reactiva el playerController
         playerController.enabled = true;

@@ -119,7 +119,7 @@ public class LevelGenerationManager : MonoBehaviour
     /// </summary>
     public void PauseGame(bool isPaused)
     {
-        if (!isGenerationFinished) { return; }
+        if (!isGenerationFinished || victoryMenu.activeSelf || deathMenu.activeSelf) { return; }
 
         this.isPaused = isPaused;
         pauseMenu.SetActive(isPaused);
@@ -163,7 +163,8 @@ public class LevelGenerationManager : MonoBehaviour
             maxPartsOnLevel = minPartToBoss * 2;
         }
 
-        if (roomsOnLevel <= maxPartsOnLevel)
+        // Parts go to rooms 1 to rooms - 2, so the rooms must outnumber the parts by at least two.
+        if (roomsOnLevel < maxPartsOnLevel + 2)
         {
             // Random.Range with ints excludes the upper bound, so this adds 5 to 15 rooms; with 10
             // parts this gives 15 to 25.

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,6 +67,15 @@ public class LevelTests
         Assert.True(start.transform.Cast<Transform>().Single(t => t.name == "Tutorial").gameObject.activeSelf);
         Assert.Equal("Seed - 4321", Session.Field<Text>(Level, "txtDeathSeed").text);
         Assert.Equal(new Vector3(0, 0, -8), Play.Find<CameraController>().transform.position);
+    }
+
+    [Fact]
+    public void GenerationEndsWhenRoomsBarelyOutnumberParts()
+    {
+        Session session = Play.Game();
+        SeedGenerator.GetValuesFromBuiltSeed("0A5B10R11", out Level.finalSeed, out Level.minPartToBoss, out Level.maxPartsOnLevel, out Level.roomsOnLevel);
+        Assert.True(Task.Run(() => { Level.GenerateLevel(); Play.Generate(session); }).Wait(60000));
+        Assert.Equal(10, Rooms.Count(r => r.blockType == BlockType.PieceRoom));
     }
 
     [Fact]

@@ -31,12 +31,14 @@ public class RunTests
         Session session = Play.Level(4321);
         RoomController start = Session.Room();
         DoorController door = Doors(start)[0];
+        door.tpDoor.parentRoomController.modelRenderers[0].size = new Vector2(20, 10);
         session.Do("touch door Up");
         Assert.False(Session.Player().enabled);
         session.Do("wait 0.6");
         Assert.True(Session.Player().enabled);
         Assert.Same(door.tpDoor.parentRoomController, Session.Room());
         Assert.Equal(0, (door.tpDoor.transform.position + Vector3.up * 1.5f - Player.position).magnitude, 3);
+        Assert.Equal(new Vector2(Player.position.x - 10, Player.position.x + 10), Session.Field<Vector2>(Play.Find<CameraController>(), "xCameraFollowLimit"));
         session.Do("wait 1");
         Assert.Equal(1, Session.Room().modelRenderers[0].color.a);
         Assert.Equal(0, start.modelRenderers[0].color.a);
@@ -202,6 +204,9 @@ public class RunTests
             screen = session.Do("shot");
         }
         Assert.Contains("time frozen\n[DeathMenu] \"Score - 0\" \"Seed - 4321\"", screen);
+        session.Do("press <Keyboard>/escape");
+        session.Do("release <Keyboard>/escape");
+        Assert.Contains("time frozen\n[DeathMenu]", session.Do("press <Keyboard>/escape"));
         session.Do("click play again");
         screen = session.Do("wait 3");
         Assert.StartsWith("scene: Game", screen);
