@@ -178,9 +178,8 @@ public class RoomController : MonoBehaviour
         }
 
         Gizmos.color = Color.red;
-        // Drawn at twice the size, but DetectPlayer passes playerDetectionCheckBoxSize to
-        // OverlapBox as the full size.
-        Gizmos.DrawWireCube(transform.position, playerDetectionCheckBoxSize * 2);
+        // Drawn at the full size that DetectPlayer passes to OverlapBox.
+        Gizmos.DrawWireCube(transform.position, playerDetectionCheckBoxSize);
     }
 
     /// <summary>
@@ -457,7 +456,7 @@ public class RoomController : MonoBehaviour
         }
 
         // Si es sala de componente
-        if (blockType == BlockType.PieceRoom)
+        if (blockType == BlockType.PieceRoom && selectedPiece)
         {
             // Activa la pieza
             Debug.Log("Recompensa spawneada");

@@ -60,10 +60,10 @@ public class SlimeEnemy : MonoBehaviour {
         // Beyond minDistanceAttack the slime hops in a random direction instead of toward the
         // player.
         if(dest.magnitude > minDistanceAttack) {
-            // Int Random.Range excludes the upper bound, giving -2..1 on each axis; (0,0)
+            // Int Random.Range excludes the upper bound, giving -2..2 on each axis; (0,0)
             // normalizes to zero, so that hop adds no force.
-            dest.x = Random.Range(-2, 2);
-            dest.y = Random.Range(-2, 2);
+            dest.x = Random.Range(-2, 3);
+            dest.y = Random.Range(-2, 3);
         }
 
         // Impulse-like push; the slime's drag decides how far it slides.

@@ -69,8 +69,7 @@ public class SoundManager : MonoBehaviour
 
     public void PlayOneShotVoice(AudioClip clip)
     {
-        // Compares with the effects source's clip, not the voice source's.
-        if(clip != sfxAudioSource.clip)
+        if(clip != voiceAudioSource.clip)
         {
             voiceAudioSource.Stop();
             voiceAudioSource.PlayOneShot(clip);
