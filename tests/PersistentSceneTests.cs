@@ -39,11 +39,13 @@ public class PersistentSceneTests
         Assert.True(Host.quitRequested);
         Assert.Contains("last effect click", session.Do("click Play"));
         int loads = 0;
-        StaticSignalBus<SignalFeedManagerUsers>.Subscribe(_ => loads++);
+        System.Action<SignalFeedManagerUsers> countLoad = _ => loads++;
+        StaticSignalBus<SignalFeedManagerUsers>.Subscribe(countLoad);
         Assert.Contains("scene: MainMenu | fader 1.00 | music menuTheme (loop) volume 0.00", session.Do("wait 1"));
         session.Do("click Play");
         string screen = session.Do("wait 2.1");
         Assert.StartsWith("scene: Game | fader 0.00", screen);
+        StaticSignalBus<SignalFeedManagerUsers>.Unsubscribe(countLoad);
         Assert.Equal(1, loads);
         Assert.Contains("[PreRunMenu]", screen);
         Assert.Null(Play.Find<MainMenuManager>());
