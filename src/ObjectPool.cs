@@ -18,7 +18,7 @@ public abstract class ObjectPool<T> : MonoBehaviour where T : Component
     virtual protected void Awake()
     {
         // verifica se o objeto tem o script correto. Caso não tenha, lança excessão para corrigir o código.
-        if (!prefab.TryGetComponent<IPoolObject<T>>(out IPoolObject<T> pool)) throw new System.Exception("No IPoolObject<" + typeof(T) + "> assigned to prefab!");
+        if (!prefab.TryGetComponent<IPoolObject<T>>(out _)) throw new System.Exception("No IPoolObject<" + typeof(T) + "> assigned to prefab!");
 
         if (initializePoolOnAwake) InitPool();
     }

@@ -74,7 +74,7 @@ public class PieceController : MonoBehaviour, IPoolObject<PieceController>
         // The target point keeps the current bearing from the owner at _distance units away. Each
         // frame moves a Time.deltaTime * _speed share of the gap, so the follow eases in rather
         // than moving at a fixed speed.
-        transform.position = (Vector2)Vector2.Lerp((Vector2)transform.position, (Vector2)(_owner.position + (transform.position - _owner.position).normalized * _distance), Time.deltaTime * _speed);
+        transform.position = Vector2.Lerp(transform.position, _owner.position + (transform.position - _owner.position).normalized * _distance, Time.deltaTime * _speed);
     }
 
     public void OnObjectDePooled()
