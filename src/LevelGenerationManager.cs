@@ -156,7 +156,7 @@ public class LevelGenerationManager : MonoBehaviour
         yield return new WaitForSeconds(1);
         
         // Always forced to 5, whatever the seed parsed or the inspector held.
-        minPartToBoss = 5;
+        minPartToBoss = KeywordsDictionary.NUM_MIN_PARTS_TO_BOSS;
         if (maxPartsOnLevel <= minPartToBoss)
         {
             // For example, with minPartToBoss 5 and maxPartsOnLevel 3 this gives 10 parts.
@@ -172,7 +172,7 @@ public class LevelGenerationManager : MonoBehaviour
         }
 
         // Rooms are capped at 30, which can leave fewer rooms than parts after the cap.
-        roomsOnLevel = roomsOnLevel > 30 ? 30 : roomsOnLevel;
+        roomsOnLevel = roomsOnLevel > KeywordsDictionary.NUM_MAX_ROOMS_ON_LEVEL ? KeywordsDictionary.NUM_MAX_ROOMS_ON_LEVEL : roomsOnLevel;
 
         // Rebuilds the seed string from the adjusted values so the seed shown matches what was
         // actually generated.
