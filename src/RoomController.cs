@@ -499,7 +499,7 @@ public class RoomController : MonoBehaviour
         float timeCounter = duration;
 
         // Espera del final del frame
-        WaitForEndOfFrame wfoef = new WaitForEndOfFrame();
+        WaitForEndOfFrame wfeof = new WaitForEndOfFrame();
 
         // Color al que se asignara
         Color[] targetColor = new Color[modelRenderers.Length];
@@ -532,7 +532,7 @@ public class RoomController : MonoBehaviour
             timeCounter -= Time.deltaTime;
 
             // Espera al final del frame antes de continuar
-            yield return wfoef;
+            yield return wfeof;
         }
 
         // Ya terminado o interrumpido el counter restante, el color queda igual al final

@@ -41,7 +41,7 @@ public class SceneController : MonoBehaviour
         StartCoroutine(Fade(0));
     }
 
-    private IEnumerator Fade(float finalApha)
+    private IEnumerator Fade(float finalAlpha)
     {
         isFading = true;
 
@@ -55,18 +55,18 @@ public class SceneController : MonoBehaviour
 
         while(timeCounter > 0)
         {
-            faderCanvasGroup.alpha = Mathf.Lerp(initialAlpha,finalApha, 1 -(timeCounter / fadeDuration));
+            faderCanvasGroup.alpha = Mathf.Lerp(initialAlpha,finalAlpha, 1 -(timeCounter / fadeDuration));
             // Unscaled time keeps fades running while timeScale is 0, which FadeAndLoadScene sets.
             timeCounter -= Time.unscaledDeltaTime;
             yield return wfeof;
         }
 
-        faderCanvasGroup.alpha = finalApha;
+        faderCanvasGroup.alpha = finalAlpha;
 
         // A black screen stays fading and blocking until the next scene fades in.
-        isFading = finalApha > 0;
+        isFading = finalAlpha > 0;
 
-        faderCanvasGroup.blocksRaycasts = finalApha > 0;
+        faderCanvasGroup.blocksRaycasts = finalAlpha > 0;
     }
 
     private IEnumerator LoadSceneAndSetActive(string sceneName)
