@@ -32,7 +32,6 @@ namespace UnityEngine
         public readonly List<string> triggers = new List<string>();
 
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0;
         public void SetTrigger(string name) => triggers.Add(name);
     }
 

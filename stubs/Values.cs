@@ -143,7 +143,5 @@ namespace UnityEngine
         public static float timeScale = 1;
         public static float deltaTime => Host.Step * timeScale;
         public static float unscaledDeltaTime => Host.Step;
-        public static float time => (float)Host.scaledTime;
-        public static float unscaledTime => (float)Host.unscaledTime;
     }
 }
