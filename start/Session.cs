@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -184,13 +183,5 @@ public class Session
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
     /// <summary>Reads a serialized field, as the inspector shows it.</summary>
-    public static T Field<T>(object target, string name)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
+    public static T Field<T>(object target, string name) => (T)Scenes.SerializedField(target, name).GetValue(target);
 }
